@@ -36,8 +36,8 @@ namespace torneTec.CanCodingLib
             // call.
             lastErrorText = "";
 
-            // The signals array is not stored by this constructor, so the new message starts with
-            // no signals.
+            // The message keeps the caller's DBCSignals objects, so the caller sets and reads their
+            // PhysicalValue.
             DBCMessage message = new DBCMessage(messageName, signals);
             
             // Throws if the name already exists, so each message name can be created only once.

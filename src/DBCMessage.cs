@@ -61,6 +61,12 @@ namespace  torneTec.CanCodingLib
         {
             this.messageName = messageName;
             this.signals = new Dictionary<string, DBCSignals>();
+
+            foreach (DBCSignals signal in iSignals)
+            {
+                // As in GetDBCMessage, a second signal with the same SignalName throws.
+                this.signals.Add(signal.SignalName, signal);
+            }
         }
 
         #region methods

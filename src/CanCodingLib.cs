@@ -68,7 +68,7 @@ namespace torneTec.CanCodingLib
 
         public void RemoveMessage(string messageName)
         {
-            throw new Exception("The method or operation is not implemented.");
+            messages.Remove(messageName);
         }
 
         public string getLastError()

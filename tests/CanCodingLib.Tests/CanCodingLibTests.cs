@@ -29,5 +29,17 @@ namespace torneTec.CanCodingLib.Tests
             Assert.Equal(3, gear.PhysicalValue);
             Assert.Throws<KeyNotFoundException>(() => coding.EncodeSignal("Drive", "Brake"));
         }
+
+        [Fact]
+        public void RemovedMessageIsGoneAndItsNameFree()
+        {
+            ICanCoding coding = new CanCodingLib();
+            coding.CreateMessage("Drive", new object[] { Signal("Speed", 0, 8) });
+            coding.RemoveMessage("Drive");
+
+            Assert.Throws<KeyNotFoundException>(() => coding.EncodeMessage("Drive"));
+            coding.CreateMessage("Drive", new object[] { Signal("Gear", 8, 4) });
+            Assert.Equal(0UL, coding.EncodeSignal("Drive", "Gear"));
+        }
     }
 }

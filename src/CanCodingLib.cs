@@ -36,12 +36,21 @@ namespace torneTec.CanCodingLib
             // call.
             lastErrorText = "";
 
-            // The message keeps the caller's DBCSignals objects, so the caller sets and reads their
-            // PhysicalValue.
-            DBCMessage message = new DBCMessage(messageName, signals);
-            
-            // Throws if the name already exists, so each message name can be created only once.
-            messages.Add(messageName, message);
+            try
+            {
+                // The message keeps the caller's DBCSignals objects, so the caller sets and reads
+                // their PhysicalValue.
+                DBCMessage message = new DBCMessage(messageName, signals);
+
+                // Throws if the name already exists, so each message name can be created only once.
+                messages.Add(messageName, message);
+            }
+            catch (Exception e)
+            {
+                // Kept for getLastError, since a COM client may only see the failed call.
+                lastErrorText = e.Message;
+                throw;
+            }
         }
 
         public void DecodeMessage(string messageName, ulong rawData)

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using Xunit;
 
@@ -40,6 +41,20 @@ namespace torneTec.CanCodingLib.Tests
             Assert.Throws<KeyNotFoundException>(() => coding.EncodeMessage("Drive"));
             coding.CreateMessage("Drive", new object[] { Signal("Gear", 8, 4) });
             Assert.Equal(0UL, coding.EncodeSignal("Drive", "Gear"));
+        }
+
+        [Fact]
+        public void LastErrorTellsOfTheLastFailedCreate()
+        {
+            ICanCoding coding = new CanCodingLib();
+            coding.CreateMessage("Drive", new object[] { Signal("Speed", 0, 8) });
+            Assert.Equal("", coding.getLastError());
+
+            Assert.Throws<ArgumentException>(() => coding.CreateMessage("Drive", new object[] { }));
+            Assert.NotEqual("", coding.getLastError());
+
+            coding.CreateMessage("Brake", new object[] { });
+            Assert.Equal("", coding.getLastError());
         }
     }
 }

@@ -451,15 +451,15 @@ namespace torneTec.CanCodingLib
         }
 
         /// <summary>
-        /// Computes 2^n - 1 for the data length, e.g. 16 bits gives 0xFFFF; the result depends on
-        /// the double to ulong cast when n is 64.
+        /// Computes 2^n - 1 for the data length, e.g. 16 bits gives 0xFFFF; 64 bits gives all ones,
+        /// since 2^64 does not fit in a ulong.
         /// </summary>
         private static ulong CorrectPowMethod(int dataLengthInBits)
         {
             ulong m;
             double power = Math.Pow(2, dataLengthInBits);
             ulong tmp    = (ulong) power;
-            m = tmp - 1;
+            m = dataLengthInBits >= 64 ? ulong.MaxValue : tmp - 1;
             return m;
         }
 

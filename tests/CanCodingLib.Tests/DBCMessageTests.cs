@@ -42,5 +42,22 @@ namespace torneTec.CanCodingLib.Tests
             mode.PhysicalValue = 0;
             Assert.Equal(0x970UL, message.Encode());
         }
+
+        [Fact]
+        public void EightByteMessageKeepsBitZeroOfEarlierSignals()
+        {
+            foreach ((Constants.SignalType type, ulong raw) in new[] {
+                (Constants.SignalType.Intel_Standard, 0x1334000000000000UL),
+                (Constants.SignalType.Motorola_Backward, 0x3413UL) })
+            {
+                DBCSignals a = Signal("A", Constants.stStandard, 0, 0, 8, type, 8, 0x13);
+                DBCSignals b = Signal("B", Constants.stStandard, 0, 8, 8, type, 8, 0x34);
+                DBCMessage message = DBCMessage.GetDBCMessage(0x300, "Full", 8, new[] { a, b });
+
+                Assert.Equal(raw, message.Encode());
+                message.Decode(raw);
+                Assert.Equal(0x13, a.PhysicalValue);
+            }
+        }
     }
 }

@@ -379,6 +379,7 @@ namespace torneTec.CanCodingLib
         public void Update()
         {
             // A zero Factor would divide by zero in Encode, so encoding falls back to 1.
+            encodeFactor = Factor;
             if (Factor == 0)
             {
                 encodeFactor = 1;

@@ -59,5 +59,20 @@ namespace torneTec.CanCodingLib.Tests
                 Assert.Equal(0x13, a.PhysicalValue);
             }
         }
+
+        [Fact]
+        public void UpdateAppliesARedefinedSignal()
+        {
+            DBCSignals a = Signal("A", Constants.stStandard, 0, 0, 8, Constants.SignalType.Motorola_Backward, 2, 0);
+            DBCMessage message = DBCMessage.GetDBCMessage(0x400, "M", 2, new[] { a });
+
+            a.Factor = 2;
+            a.BitStart = 4;
+            message.Update();
+            a.PhysicalValue = 10;
+            Assert.Equal(0x50UL, message.Encode());
+            message.Decode(0x50);
+            Assert.Equal(10, a.PhysicalValue);
+        }
     }
 }

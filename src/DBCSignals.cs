@@ -345,9 +345,9 @@ namespace torneTec.CanCodingLib
                     }
             }
 
-            // In the two's-complement branch the raw value is above 2^(BitCount-1), e.g. 8 bits:
-            // raw 200 gives 200 - 256 = -56 before scaling.
-            if (signMaxValue > 0 && PhysicalValue > signMaxValue)
+            // In the two's-complement branch the raw value is at or above 2^(BitCount-1), e.g. 8
+            // bits: raw 200 gives 200 - 256 = -56 before scaling.
+            if (signMaxValue > 0 && PhysicalValue >= signMaxValue)
             {
 
                 PhysicalValue = ((PhysicalValue - unSignMaxValue) * Factor) + Offset;
@@ -358,15 +358,6 @@ namespace torneTec.CanCodingLib
 
 
                 PhysicalValue = (PhysicalValue * Factor) + Offset;
-
-                // Only reached when the raw value is at most 2^(BitCount-1), so this mirrors the
-                // scaled value rather than taking two's complement.
-                if (this.Sign == 1 && (PhysicalValue > Math.Pow(2, BitCount -1) -1))
-                {
-                    PhysicalValue = -(PhysicalValue);
-                }
-
-                
             }
             
             return PhysicalValue;
@@ -467,9 +458,9 @@ namespace torneTec.CanCodingLib
         public ulong Encode(ulong rawData)
         {
             double tmp;
-            // Negative values are moved into two's-complement range by adding 2^BitCount, e.g. 8
-            // bits: -56 becomes 200; unsigned signals add 0.
-            if (PhysicalValue < 0)
+            // Negative raw values (PhysicalValue below Offset) are moved into two's-complement range
+            // by adding 2^BitCount, e.g. 8 bits: -56 becomes 200; unsigned signals add 0.
+            if (PhysicalValue < Offset)
             {
                 tmp = (PhysicalValue - Offset) / encodeFactor + unSignMaxValue;
             }

@@ -45,5 +45,19 @@ namespace torneTec.CanCodingLib.Tests
                 Assert.Equal(physical, signal.Decode(raw));
             }
         }
+
+        [Fact]
+        public void SignedSignalsScaleTheTwosComplementValue()
+        {
+            foreach ((double factor, double offset, double physical, ulong raw) in new[] {
+                (2.0, 0.0, 200.0, 0x64UL), (2.0, 0.0, -256.0, 0x80UL),
+                (1.0, -10.0, -5.0, 0x05UL), (1.0, 10.0, 5.0, 0xFBUL), (1.0, 10.0, -118.0, 0x80UL) })
+            {
+                DBCSignals signal = Signal(Constants.SignalType.Motorola_Backward, 0, 8, 1, physical, Constants.dtSign,
+                    factor, offset);
+                Assert.Equal(raw, signal.Encode());
+                Assert.Equal(physical, signal.Decode(raw));
+            }
+        }
     }
 }

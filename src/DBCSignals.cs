@@ -458,9 +458,9 @@ namespace torneTec.CanCodingLib
         public ulong Encode(ulong rawData)
         {
             double tmp;
-            // Negative raw values (PhysicalValue below Offset) are moved into two's-complement range
-            // by adding 2^BitCount, e.g. 8 bits: -56 becomes 200; unsigned signals add 0.
-            if (PhysicalValue < Offset)
+            // Negative raw values are moved into two's-complement range by adding 2^BitCount, e.g.
+            // 8 bits: -56 becomes 200; unsigned signals add 0.
+            if ((PhysicalValue - Offset) / encodeFactor < 0)
             {
                 tmp = (PhysicalValue - Offset) / encodeFactor + unSignMaxValue;
             }

@@ -457,16 +457,12 @@ namespace torneTec.CanCodingLib
 
         public ulong Encode(ulong rawData)
         {
-            double tmp;
+            double tmp = (PhysicalValue - Offset) / encodeFactor;
             // Negative raw values are moved into two's-complement range by adding 2^BitCount, e.g.
             // 8 bits: -56 becomes 200; unsigned signals add 0.
-            if ((PhysicalValue - Offset) / encodeFactor < 0)
+            if (tmp < 0)
             {
-                tmp = (PhysicalValue - Offset) / encodeFactor + unSignMaxValue;
-            }
-            else
-            {
-                tmp = (PhysicalValue - Offset) / encodeFactor;
+                tmp += unSignMaxValue;
             }
             // Rounding to the nearest integer keeps values such as 2.9999 from truncating to 2.
             ulong value = (ulong) Math.Round(tmp);

@@ -51,7 +51,8 @@ namespace torneTec.CanCodingLib.Tests
         {
             foreach ((double factor, double offset, double physical, ulong raw) in new[] {
                 (2.0, 0.0, 200.0, 0x64UL), (2.0, 0.0, -256.0, 0x80UL),
-                (1.0, -10.0, -5.0, 0x05UL), (1.0, 10.0, 5.0, 0xFBUL), (1.0, 10.0, -118.0, 0x80UL), (-1.0, 0.0, 5.0, 0xFBUL) })
+                (1.0, -10.0, -5.0, 0x05UL), (1.0, 10.0, 5.0, 0xFBUL), (1.0, 10.0, -118.0, 0x80UL),
+                (-1.0, 0.0, 5.0, 0xFBUL) })
             {
                 DBCSignals signal = Signal(Constants.SignalType.Motorola_Backward, 0, 8, 1, physical, Constants.dtSign,
                     factor, offset);

@@ -128,9 +128,8 @@ namespace  torneTec.CanCodingLib
             {
                 if (modeID != 0)
                 {
-                    // SignalType 2 is Constants.stModeDependent; such signals are skipped unless
-                    // their ModeID equals the current mode.
-                    if (dbcsignal.SignalType.Equals(2) && dbcsignal.ModeID != modeID)
+                    // Mode-dependent signals are skipped unless their ModeID equals the current mode.
+                    if (dbcsignal.SignalType.Equals(Constants.stModeDependent) && dbcsignal.ModeID != modeID)
                         continue;
                 }
                 rawData = dbcsignal.Encode(rawData);

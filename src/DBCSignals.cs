@@ -265,9 +265,7 @@ namespace torneTec.CanCodingLib
         private ulong EncodingMotorolaBackward(ulong rawData, ulong value)
         {
             ulong tmpValue = value << BitStart;
-            // This also changes the local parameter, which does not reach the caller because ulong
-            // is passed by value.
-            ulong tmpData = rawData &= fBEncodingNegMask;
+            ulong tmpData = rawData & fBEncodingNegMask;
 
             tmpData |= tmpValue;
 
@@ -285,7 +283,7 @@ namespace torneTec.CanCodingLib
         private ulong EncodingMotorolaForwardMSB(ulong rawData, ulong value)
         {
             ulong tmpValue = value << mFMSBlsbPos;
-            ulong tmpData = rawData &= mFMSBEncodingNegMask;
+            ulong tmpData = rawData & mFMSBEncodingNegMask;
 
             tmpData |= tmpValue;
 
@@ -303,7 +301,7 @@ namespace torneTec.CanCodingLib
         private ulong EncodingMotorolaForwardLSB(ulong rawData, ulong value)
         {
             ulong tmpValue = value << mFLSBlsbPos; 
-            ulong tmpData = rawData &= mFLSBEncodingNegMask;
+            ulong tmpData = rawData & mFLSBEncodingNegMask;
 
             tmpData = tmpValue | tmpData;
 

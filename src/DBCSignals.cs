@@ -14,7 +14,7 @@ namespace torneTec.CanCodingLib
 
         private ulong iSEncodingNegMask; //Intel-Standard
 
-        private ulong fBEncodingNegMask; //Motorola-Backward
+        private ulong mBEncodingNegMask; //Motorola-Backward
 
         private int mFMSBlsbPos;         //Motorola-Forward MSB
 
@@ -265,7 +265,7 @@ namespace torneTec.CanCodingLib
         private ulong EncodingMotorolaBackward(ulong rawData, ulong value)
         {
             ulong tmpValue = value << BitStart;
-            ulong tmpData = rawData & fBEncodingNegMask;
+            ulong tmpData = rawData & mBEncodingNegMask;
 
             tmpData |= tmpValue;
 
@@ -407,7 +407,7 @@ namespace torneTec.CanCodingLib
                     {
                         ulong m = CorrectPowMethod(dataLengthInBits);
 
-                        fBEncodingNegMask = (DecodingMask << BitStart) ^ m;
+                        mBEncodingNegMask = (DecodingMask << BitStart) ^ m;
                         break;
                     }
                 case Constants.SignalType.Motorolla_Forward_MSB:

@@ -385,34 +385,31 @@ namespace torneTec.CanCodingLib
                 signMaxValue = (ulong)Math.Pow(2, BitCount - 1);
             }
 
-            double tmp  = Math.Pow(2, BitCount);
             // Example: BitCount 4 gives mask 0xF.
-            DecodingMask = (ulong) tmp - 1;
+            DecodingMask = (ulong) Math.Pow(2, BitCount) - 1;
 
             int dataLengthInBits = Dlc * 8;
             switch (Type)
             {
                 case Constants.SignalType.Intel_Standard:
                     {
-                        ulong m = CorrectPowMethod(dataLengthInBits);
-                        ulong encValue = (DecodingMask << BitStart);
-
+                        ulong m = DataLengthMask(dataLengthInBits);
                         // XOR with the all-ones mask for the data length gives a mask that clears
                         // the signal's bits and keeps all others.
-                        iSEncodingNegMask = encValue ^ m;
+                        iSEncodingNegMask = (DecodingMask << BitStart) ^ m;
                         
                         break;
                     }
                 case Constants.SignalType.Motorola_Backward:
                     {
-                        ulong m = CorrectPowMethod(dataLengthInBits);
+                        ulong m = DataLengthMask(dataLengthInBits);
 
                         mBEncodingNegMask = (DecodingMask << BitStart) ^ m;
                         break;
                     }
                 case Constants.SignalType.Motorolla_Forward_MSB:
                     {
-                        ulong m = CorrectPowMethod(dataLengthInBits);
+                        ulong m = DataLengthMask(dataLengthInBits);
 
                         // Example: Dlc 8, BitStart 0, BitCount 8 puts the least significant bit at
                         // 64 - 1 - 7 = 56.
@@ -422,7 +419,7 @@ namespace torneTec.CanCodingLib
                     }
                 case Constants.SignalType.Motrolla_Forward_LSB:
                     {
-                        ulong m = CorrectPowMethod(dataLengthInBits);
+                        ulong m = DataLengthMask(dataLengthInBits);
 
                         // Example: Dlc 8, BitStart 10 gives 63 - 5 - 8 = 50.
                         mFLSBlsbPos                = dataLengthInBits - 1 - (7 - this.BitStart % 8) - (this.BitStart / 8) * 8;
@@ -444,13 +441,9 @@ namespace torneTec.CanCodingLib
         /// Computes 2^n - 1 for the data length, e.g. 16 bits gives 0xFFFF; 64 bits gives all ones,
         /// since 2^64 does not fit in a ulong.
         /// </summary>
-        private static ulong CorrectPowMethod(int dataLengthInBits)
+        private static ulong DataLengthMask(int dataLengthInBits)
         {
-            ulong m;
-            double power = Math.Pow(2, dataLengthInBits);
-            ulong tmp    = (ulong) power;
-            m = dataLengthInBits >= 64 ? ulong.MaxValue : tmp - 1;
-            return m;
+            return dataLengthInBits >= 64 ? ulong.MaxValue : (ulong) Math.Pow(2, dataLengthInBits) - 1;
         }
 
         public ulong Encode(ulong rawData)

@@ -214,14 +214,12 @@ namespace torneTec.CanCodingLib
         public ulong RotateData(ulong rawData, int dlc)
         {
             ulong ret = 0;
-            ulong rP = rawData;
 
             for (int i = 0; i < dlc;i++ )
             {
-                ulong v = (rP & 0xFF);
                 ret <<= 8;
-                ret |= v;
-                rP >>= 8;
+                ret |= rawData & 0xFF;
+                rawData >>= 8;
             }
 
             return ret;

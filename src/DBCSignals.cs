@@ -392,6 +392,7 @@ namespace torneTec.CanCodingLib
                 case Constants.SignalType.Intel_Standard:
                     {
                         ulong m = DataLengthMask(dataLengthInBits);
+
                         // XOR with the all-ones mask for the data length gives a mask that clears
                         // the signal's bits and keeps all others.
                         iSEncodingNegMask = (DecodingMask << BitStart) ^ m;
